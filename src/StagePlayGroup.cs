@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class StagePlayGroup : MonoBehaviour
+public class StagePlayGroup : MonoBehaviour, Mosframe.IDynamicScrollViewItem
 {
     public int _nowIndex;
     public GameObject[] _obj;
@@ -41,6 +41,11 @@ public class StagePlayGroup : MonoBehaviour
             pos.y = 0;
             rObj.anchoredPosition = pos;
         }
+    }
+
+    public void onUpdateItem( int index )
+    {
+        StageUpdate(index);
     }
 
     public void StageUpdate( int nowIdx )
