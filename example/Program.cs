@@ -18,6 +18,8 @@ public static class Program
 			string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0)
 				continue;
+			if (words[0] == "quit")
+				return;
 			try
 			{
 				if (!Run(words))
@@ -67,9 +69,6 @@ public static class Program
 				return true;
 			case "show":
 				Show();
-				return false;
-			case "quit":
-				Host.QuitAsked = true;
 				return false;
 		}
 		Console.WriteLine("unknown command " + words[0]);

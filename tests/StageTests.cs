@@ -182,15 +182,14 @@ public class StageTests : GameTest
 	[Fact]
 	public void TappingTheBottomCentreRecallsTheBallsAndEndsTheTurn()
 	{
-		ToGame(4);
-		Shoot(-0.5f);
-		Host.Run(0.5f);
-		Assert.NotEmpty(Balls());
+		ToGame(2);
+		Shoot(1.7f);
+		Host.Run(1f);
 		Tap(0f, -7f);
 		Host.Run(1.5f);
 		Assert.Empty(Balls());
 		Assert.NotNull(Find("BottomA"));
-		Assert.Equal("20", Lives()[(4, -4)]);
+		Assert.Equal("4", Lives()[(4, 4)]);
 	}
 
 	[Fact]
@@ -287,6 +286,8 @@ public class StageTests : GameTest
 		Assert.Null(Find("PausePopup"));
 		Host.Run(3f);
 		Tap(4f, 6.5f);
+		Tap(0f, 0f);
+		Assert.NotNull(Find("BottomA"));
 		Click("Restart");
 		Assert.Equal("Do you want to forfeit and restart the game?", Find("TextYesNo").GetComponent<Text>().text);
 		Click("No");

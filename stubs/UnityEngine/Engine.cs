@@ -15,11 +15,6 @@ namespace UnityEngine
 		{
 			get { return 1f / 60f; }
 		}
-
-		public static float time
-		{
-			get { return (float)Host.time; }
-		}
 	}
 
 	public enum KeyCode

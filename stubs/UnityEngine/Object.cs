@@ -76,7 +76,7 @@ namespace UnityEngine
 		public Transform transform { get; }
 		public bool activeSelf { get; private set; } = true;
 
-		public GameObject(string name = "New Game Object", params Type[] components)
+		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
 			transform = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
@@ -214,11 +214,6 @@ namespace UnityEngine
 		{
 			Host.timers.Add(new Host.Timer { owner = this, method = methodName, due = Host.time + time });
 		}
-
-		public void CancelInvoke()
-		{
-			Host.timers.RemoveAll(t => t.owner == this && t.method != null);
-		}
 	}
 
 	public class Transform : Component
@@ -234,7 +229,6 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return parentTransform; }
-			set { SetParent(value); }
 		}
 
 		public Transform root
