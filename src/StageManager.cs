@@ -105,6 +105,13 @@ public class StageManager : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Codes 1-6 are blocks: square, triangle or bomb.
+	/// </summary>
+	static bool IsBlock(int info) {
+		return info >= 1 && info <= 6;
+	}
+
+	/// <summary>
 	/// Null and 0 for an empty cell or one outside the grid.
 	/// </summary>
 	public GameObject getCellInfo(int x, int y, out int info) {
@@ -164,7 +171,7 @@ public class StageManager : MonoBehaviour {
 		Vector2 center = hit.transform.position;
 		int info;
 		getCellInfo(Mathf.RoundToInt(center.x + n.x), Mathf.RoundToInt(center.y + n.y), out info);
-		if (info < 1 || info > 6)
+		if (!IsBlock(info))
 			return 0;
 		Vector2 faceNormal;
 		if (Mathf.Abs(n.x) > 0.5f)
@@ -220,7 +227,7 @@ public class StageManager : MonoBehaviour {
 		GameObject scoreObj = Instantiate(floatingScore, position, Quaternion.identity);
 		scoreObj.GetComponent<FloatingScore>().SetSprite(scoreSprite);
 		foreach (int info in cellInfos)
-			if (info >= 1 && info <= 6)
+			if (IsBlock(info))
 				return;
 		StageClear();
 	}
@@ -247,7 +254,7 @@ public class StageManager : MonoBehaviour {
 			for (int y = by - 1; y <= by + 1; y++) {
 				int info;
 				GameObject obj = getCellInfo(x, y, out info);
-				if ((x != bx || y != by) && info >= 1 && info <= 6)
+				if ((x != bx || y != by) && IsBlock(info))
 					obj.GetComponent<BlockBase>().GotDamage(true);
 			}
 		}

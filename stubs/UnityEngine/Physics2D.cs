@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		public bool isTrigger;
 
-		/// <summary>The shape's corners in world space.</summary>
+		/// <summary>The shape's corners in its own space.</summary>
 		internal abstract IEnumerable<Vector2> LocalPoints();
 
 		internal Vector2[] WorldPoints()
