@@ -76,7 +76,8 @@ public static class Program
 	}
 
 	/// <summary>The scene's name, then each active object with a text: its path, world position and
-	/// text; the result stars; the banners.</summary>
+	/// text; each active sprite: its path, world position and sprite's name; the result stars; the
+	/// sounds played and addresses opened since the last show; the banners and interstitials.</summary>
 	static void Show()
 	{
 		Console.WriteLine("scene " + Host.SceneName);
@@ -88,14 +89,27 @@ public static class Program
 			TextMesh mesh = go.GetComponent<TextMesh>();
 			SkeletonGraphic star = go.GetComponent<SkeletonGraphic>();
 			string shown = text != null ? text.text : mesh != null ? mesh.text : star != null ? "[" + star.AnimationState.animationName + "]" : null;
-			if (shown == null)
-				continue;
-			string path = go.name;
-			for (Transform t = go.transform.parent; t != null; t = t.parent)
-				path = t.name + "/" + path;
-			Console.WriteLine("  " + path + " " + go.transform.position + " " + shown);
+			if (shown != null)
+				Line(go, shown);
+			SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+			Image image = go.GetComponent<Image>();
+			Sprite sprite = renderer != null ? renderer.sprite : image != null ? image.sprite : null;
+			if (renderer != null || sprite != null)
+				Line(go, "sprite " + (sprite != null ? sprite.name : "-"));
 		}
+		Console.WriteLine("  sounds: " + string.Join(" ", Host.Sounds));
+		Host.Sounds.Clear();
+		Console.WriteLine("  opened: " + string.Join(" ", Host.OpenedUrls));
+		Host.OpenedUrls.Clear();
 		TORREREN_AppHelper helper = TORREREN_AppHelper.Instance;
-		Console.WriteLine("  banner top " + (helper.bannerTop ? "shown" : "hidden") + ", bottom " + (helper.bannerBottom ? "shown" : "hidden"));
+		Console.WriteLine("  banner top " + (helper.bannerTop ? "shown" : "hidden") + ", bottom " + (helper.bannerBottom ? "shown" : "hidden") + ", interstitials " + helper.interstitials);
+	}
+
+	static void Line(GameObject go, string shown)
+	{
+		string path = go.name;
+		for (Transform t = go.transform.parent; t != null; t = t.parent)
+			path = t.name + "/" + path;
+		Console.WriteLine("  " + path + " " + go.transform.position + " " + shown);
 	}
 }
