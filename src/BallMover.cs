@@ -26,7 +26,7 @@ public class BallMover : MonoBehaviour
 	bool collCheckInc;
 	public int damage = 1;
 	bool paused = false;
-	static uint frameCnt = 0;
+	uint frameCnt = 0;
 	Ray2D theRay;
 	RaycastHit2D hitOrigin;
 	
@@ -353,7 +353,7 @@ public class BallMover : MonoBehaviour
 					return 0;
 			}
 		}
-		if (hitOrg.normal.x < floatTolerance || hitOrg.normal.y < floatTolerance)
+		if (Mathf.Abs(hitOrg.normal.x) < floatTolerance || Mathf.Abs(hitOrg.normal.y) < floatTolerance)
 			return 1; //same side
 		if (hitOrg.collider.name[0] != 'T') // not block triangle
 			return 0;
@@ -642,7 +642,7 @@ public class BallMover : MonoBehaviour
 	
 	void FixedUpdate()
 	{
-		// frameCnt is static and shared, so every ball advances it.
+		// frameCnt is the ball's own, so every ball checks its position once every ten steps.
 		frameCnt++;
 		if (paused)
 			return;
@@ -700,6 +700,8 @@ public class BallMover : MonoBehaviour
 			// A mine is recognised by name[7]. It deflects the ball at random and is not reported
 			// to GemTouched.
 			if (colliderGem.name[7] == 'a') { //mine
+				if (colliderObj.name[0] == 'B' || colliderObj.name[0] == 'T' || colliderObj.name[4] == 'b')
+					colliderObj.GetComponent<BlockBase>().RemoveBall(this.gameObject);
 				transform.up = randomAngle();
 				colliderGem = null;
 				CheckRay();

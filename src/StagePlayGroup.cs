@@ -25,8 +25,8 @@ public class StagePlayGroup : MonoBehaviour, Mosframe.IDynamicScrollViewItem
             _obj[i].transform.localPosition = Vector3.zero;
             rObj = _obj[i].transform.GetComponent<RectTransform>();
             inner = offset - rObj.rect.width;
-            // Divides by the item count minus one, so a single item gives a zero divisor.
-            inner /= _maxCount - 1;
+            // Divides by the item count minus one; a single item has no gaps to spread.
+            inner /= System.Math.Max(_maxCount - 1, 1);
             inner *= i;
 
             rObj.anchorMin = new Vector2(0.5f, 0.5f);

@@ -11,7 +11,7 @@ public class Tri1 : BlockBase
     public override void LoadMyOwnResources()
     {
         mySpriteRenderer = gameObject.GetComponent<SpriteRenderer>();
-        bricks = Resources.LoadAll<Sprite>("sprite\\tri1");
+        bricks = Resources.LoadAll<Sprite>("sprite/tri1");
     }
     public override void SetMyOwnColor()
     {

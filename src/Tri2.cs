@@ -11,7 +11,7 @@ public class Tri2 : BlockBase
     public override void LoadMyOwnResources()
     {
         mySpriteRenderer = gameObject.GetComponent<SpriteRenderer>();
-        bricks = Resources.LoadAll<Sprite>("sprite\\tri2");
+        bricks = Resources.LoadAll<Sprite>("sprite/tri2");
     }
     public override void SetMyOwnColor()
     {

@@ -11,7 +11,7 @@ public class Tri3 : BlockBase
     public override void LoadMyOwnResources()
     {
         mySpriteRenderer = gameObject.GetComponent<SpriteRenderer>();
-        bricks = Resources.LoadAll<Sprite>("sprite\\tri3");
+        bricks = Resources.LoadAll<Sprite>("sprite/tri3");
     }
     public override void SetMyOwnColor()
     {

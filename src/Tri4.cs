@@ -11,7 +11,7 @@ public class Tri4 : BlockBase
     public override void LoadMyOwnResources()
     {
         mySpriteRenderer = gameObject.GetComponent<SpriteRenderer>();
-        bricks = Resources.LoadAll<Sprite>("sprite\\tri4");
+        bricks = Resources.LoadAll<Sprite>("sprite/tri4");
     }
     public override void SetMyOwnColor()
     {
