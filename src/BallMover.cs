@@ -36,22 +36,22 @@ public class BallMover : MonoBehaviour
 	public int debugLine;
 
 	/// <summary>
-	/// Intersects the infinite lines A1-A2 and B1-B2 and returns the point on line B. tmp is their
-	/// cross product, so zero means parallel lines, giving found false and Vector2.zero. Example: A
-	/// (0,0)-(0,1) and B (-1,2)-(1,2) give tmp 2, mu 0.5 and the point (0,2).
+	/// Intersects the infinite lines A1-A2 and B1-B2 and returns the point on line B. determinant is
+	/// their cross product, so zero means parallel lines, giving found false and Vector2.zero.
+	/// Example: A (0,0)-(0,1) and B (-1,2)-(1,2) give determinant 2, mu 0.5 and the point (0,2).
 	/// </summary>
 	public Vector2 GetIntersectionPointCoordinates(Vector2 A1, Vector2 A2, Vector2 B1, Vector2 B2, out bool found)
 	{
-		var tmp = (B2.x - B1.x) * (A2.y - A1.y) - (B2.y - B1.y) * (A2.x - A1.x);
+		var determinant = (B2.x - B1.x) * (A2.y - A1.y) - (B2.y - B1.y) * (A2.x - A1.x);
 
-		if (tmp == 0)
+		if (determinant == 0)
 		{
 			// No solution!
 			found = false;
 			return Vector2.zero;
 		}
 
-		var mu = ((A1.x - B1.x) * (A2.y - A1.y) - (A1.y - B1.y) * (A2.x - A1.x)) / tmp;
+		var mu = ((A1.x - B1.x) * (A2.y - A1.y) - (A1.y - B1.y) * (A2.x - A1.x)) / determinant;
 
 		found = true;
 

@@ -55,16 +55,16 @@ public class BallShooter : MonoBehaviour {
 	/// segments. The z of -0.2 keeps the result in the sprite plane.
 	/// </summary>
 	public Vector3 GetIntersectionPointCoordinates(Vector2 A1, Vector2 A2, Vector2 B1, Vector2 B2, out bool found) {
-		float tmp = (B2.x - B1.x) * (A2.y - A1.y) - (B2.y - B1.y) * (A2.x - A1.x);
+		float determinant = (B2.x - B1.x) * (A2.y - A1.y) - (B2.y - B1.y) * (A2.x - A1.x);
 
 		// A zero determinant means the lines are parallel, so there is no single crossing point.
-		if (tmp == 0) {
+		if (determinant == 0) {
 			// No solution!
 			found = false;
 			return Vector3.zero;
 		}
 
-		float mu = ((A1.x - B1.x) * (A2.y - A1.y) - (A1.y - B1.y) * (A2.x - A1.x)) / tmp;
+		float mu = ((A1.x - B1.x) * (A2.y - A1.y) - (A1.y - B1.y) * (A2.x - A1.x)) / determinant;
 
 		found = true;
 
@@ -270,9 +270,9 @@ public class BallShooter : MonoBehaviour {
 
 		// One dot is placed every 0.5 units, so a distance of 3.3 gives 6 dots. The leftover 0.6
 		// of a step shifts the dots after the bounce so the spacing stays even.
-		float tmp = distance * 2;
-		int shareNum = (int)tmp;
-		float remainder = tmp - shareNum;
+		float steps = distance * 2;
+		int shareNum = (int)steps;
+		float remainder = steps - shareNum;
 		for(; shareNum > 0; shareNum--) {
 			b = Instantiate(ballTrack, transform.position + aimDirection*0.5f*shareNum , shootRotation);
 			trackBalls.Add(b);
