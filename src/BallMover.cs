@@ -228,7 +228,7 @@ public class BallMover : MonoBehaviour
 				float distL = 999f;
 				int blkInfo;
 				int yIdx = Mathf.FloorToInt(y);
-				GameObject rtnr = stageMgrScript.getCellInfo(x, yIdx, out blkInfo);
+				GameObject gemL = stageMgrScript.getCellInfo(x, yIdx, out blkInfo);
 				if (blkInfo > 20) {
 					// Only the starting column can hold cells behind the ball, so only there is
 					// the direction checked.
@@ -238,7 +238,7 @@ public class BallMover : MonoBehaviour
 					}
 				}
 				yIdx = Mathf.CeilToInt(y);
-				GameObject rtnr2 = stageMgrScript.getCellInfo(x, yIdx, out blkInfo);
+				GameObject gemH = stageMgrScript.getCellInfo(x, yIdx, out blkInfo);
 				if (blkInfo > 20) {
 					float rayToPntDist = checkDistDirRayAndPoint(ray, rayStartPnt, rayHitPnt, x, yIdx, x == startX);
 					if (rayToPntDist < (0.22f + ballRadius)) {
@@ -246,11 +246,11 @@ public class BallMover : MonoBehaviour
 					}
 				}
 				if (distL <= distH && distL < 990f) {
-					colliderGem = rtnr;
+					colliderGem = gemL;
 					return;
 				}
 				else if (distH < distL && distH < 990f) {
-					colliderGem = rtnr2;
+					colliderGem = gemH;
 					return;
 				}
 				else if (x == finalX)
@@ -269,7 +269,7 @@ public class BallMover : MonoBehaviour
 				float distL = 999f;
 				int blkInfo;
 				int xIdx = Mathf.FloorToInt(x);
-				GameObject rtnr = stageMgrScript.getCellInfo(xIdx, y, out blkInfo);
+				GameObject gemL = stageMgrScript.getCellInfo(xIdx, y, out blkInfo);
 				if (blkInfo > 20) {
 					float rayToPntDist = checkDistDirRayAndPoint(ray, rayStartPnt, rayHitPnt, xIdx, y, y == startY);
 					if (rayToPntDist < (0.22f + ballRadius)) {
@@ -277,7 +277,7 @@ public class BallMover : MonoBehaviour
 					}
 				}
 				xIdx = Mathf.CeilToInt(x);
-				GameObject rtnr2 = stageMgrScript.getCellInfo(xIdx, y, out blkInfo);
+				GameObject gemH = stageMgrScript.getCellInfo(xIdx, y, out blkInfo);
 				if (blkInfo > 20) {
 					float rayToPntDist = checkDistDirRayAndPoint(ray, rayStartPnt, rayHitPnt, xIdx, y, y == startY);
 					if (rayToPntDist < (0.22f + ballRadius)) {
@@ -285,11 +285,11 @@ public class BallMover : MonoBehaviour
 					}
 				}
 				if (distL <= distH && distL < 990f) {
-					colliderGem = rtnr;
+					colliderGem = gemL;
 					return;
 				}
 				else if (distH < distL && distH < 990f) {
-					colliderGem = rtnr2;
+					colliderGem = gemH;
 					return;
 				}
 				else if (y == finalY)
@@ -446,8 +446,8 @@ public class BallMover : MonoBehaviour
 			// nearer side hit.
 			if ((hitOrigin.distance < hitTmp.distance && hitOrigin.distance < hitTmp2.distance)
 				|| (checkHitOrgInBigLine(hitOrigin, hitTmp, hitTmp2) == 1) ) {
-				int chhIdx = stageMgrScript.checkHitCrack(hitOrigin, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
-				if (chhIdx == 0) {
+				int crack = stageMgrScript.checkHitCrack(hitOrigin, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
+				if (crack == 0) {
 					hitPosition = GetBallCollindingCenterPointOnVertex(theRay.origin, hitOrigin.point, hitOrigin.normal);
 					Vector2 movePathA = hitPosition - theRay.origin;
 					float dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
@@ -470,17 +470,17 @@ public class BallMover : MonoBehaviour
 			}
 			// Fallback: the nearer side hit is tried first, then the farther one.
 			if (!gotCase) {
-				bool got2Gem = false;
+				bool got2Obj = false;
 				float distDiff = Mathf.Abs(hitTmp.distance - hitTmp2.distance);
 				// Side distances within 0.3 * 0.2 = 0.06 mean both colliders are reached almost
 				// together, so the other one is kept in colliderObjAnother.
 				if (distDiff < (ballRadius * 0.3f)) {
-					got2Gem = true;
+					got2Obj = true;
 				}
 				
 				if (hitTmp.distance > hitTmp2.distance) {
-					int chhIdx = stageMgrScript.checkHitCrack(hitTmp2, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
-					if (chhIdx == 0) {
+					int crack = stageMgrScript.checkHitCrack(hitTmp2, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
+					if (crack == 0) {
 						hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgTmp, hitTmp, hitTmp2);
 						Vector2 movePathA = hitPosition - theRay.origin;
 						float dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
@@ -513,8 +513,8 @@ public class BallMover : MonoBehaviour
 					}
 				}
 				else {
-					int chhIdx = stageMgrScript.checkHitCrack(hitTmp, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
-					if (chhIdx == 0) {
+					int crack = stageMgrScript.checkHitCrack(hitTmp, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
+					if (crack == 0) {
 						hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgTmp2, hitTmp2, hitTmp);
 						Vector2 movePathA = hitPosition - theRay.origin;
 						float dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
@@ -546,7 +546,7 @@ public class BallMover : MonoBehaviour
 						colliderObj = hitTmp.collider.gameObject;
 					}
 				}
-				if (got2Gem) {
+				if (got2Obj) {
 					if (colliderObj == hitTmp.collider.gameObject)
 						colliderObjAnother = hitTmp2.collider.gameObject;
 					else
