@@ -387,7 +387,7 @@ public class BallMover : MonoBehaviour
 	/// collidingReflectVec for the next contact.
 	/// </summary>
 	public void CheckRay(bool logOut = false) {
-		Vector2 moveDir = (Vector2)transform.up;
+		Vector2 moveDir = transform.up;
 		string strLog = angleToString(transform.eulerAngles.z)
 							+ "@" + transform.position.x + "," + transform.position.y;
 		theRay = new Ray2D(transform.position, moveDir);
@@ -632,12 +632,11 @@ public class BallMover : MonoBehaviour
 		float newAngle = Random.Range(275f, 445f);
 		if (newAngle >= 360f)
 			newAngle -= 360f;
-		Vector3 newVec = new Vector3(
-				(-Mathf.Sin(newAngle * 3.1416f / 180f)),
-				((Mathf.Cos(newAngle * 3.1416f / 180f))),
+		return new Vector3(
+				-Mathf.Sin(newAngle * 3.1416f / 180f),
+				Mathf.Cos(newAngle * 3.1416f / 180f),
 				-0.02f
 			);
-		return newVec;
 	}
 	
 	void FixedUpdate()

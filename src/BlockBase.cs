@@ -112,7 +112,7 @@ public class BlockBase : MonoBehaviour {
 	}
 
 	public void RemoveBall(GameObject theBall) {
-		bool removed  = BallsTargetingMe.Remove(theBall);
+		BallsTargetingMe.Remove(theBall);
 	}
 
 	public void MakeBallsReraycast() {

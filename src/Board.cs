@@ -25,8 +25,7 @@ public class Board : MonoBehaviour {
 
 		float dx = bShooter.transform.position.x - x;
 		float dy = bShooter.transform.position.y - y;
-		float angle_ = Mathf.Atan2(dy, dx) * Mathf.Rad2Deg;
-		float angle = angle_ + 90;
+		float angle = Mathf.Atan2(dy, dx) * Mathf.Rad2Deg + 90;
 		bShooterScript.DrawBallTrack(angle);
 	}
 

@@ -460,8 +460,8 @@ public class LobbyManager : MonoBehaviour
 
         return new ScreenRate()
         {
-            widthRate = (int)(deviceWidth / gcd),
-            heightRate = (int)(deviceHeight / gcd)
+            widthRate = deviceWidth / gcd,
+            heightRate = deviceHeight / gcd
         };
     }
 
@@ -489,8 +489,7 @@ public class LobbyManager : MonoBehaviour
         TORREREN_AppHelper.Instance.FB_LogEvent("FirstStagePlay");
 
         TORREREN_AppHelper.Instance.FB_LogEvent("Lobby_Close");
-        int number = 1;
-        SharedDataScript.setStageNum(number);
+        SharedDataScript.setStageNum(1);
         SharedDataScript.setFirstPlay(true);
         SceneManager.LoadScene("Game");
     }

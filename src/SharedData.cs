@@ -126,9 +126,7 @@ public class SharedData : MonoBehaviour
     {
         string[] strArray = File.ReadAllLines(_pathLast);
 
-        int nLastStage = int.Parse(strArray[0]);
-
-        return nLastStage;
+        return int.Parse(strArray[0]);
     }
 
     public void SaveScore(int stage, int score, int numstar)
@@ -149,10 +147,7 @@ public class SharedData : MonoBehaviour
             {
                 if (StageScores[i] == 0)
                     continue;
-                string text = string.Empty;
-                text = text + (i + 1) + " " + StageScores[i] + " " + StageNumStars[i];
-
-                file.WriteLine(text);
+                file.WriteLine((i + 1) + " " + StageScores[i] + " " + StageNumStars[i]);
             }
             file.Close();
         }
@@ -174,10 +169,7 @@ public class SharedData : MonoBehaviour
 
             nLastStage = last;
 
-            string strLast = string.Empty;
-            strLast += last;
-
-            File.WriteAllText(strPathLast, strLast);
+            File.WriteAllText(strPathLast, last.ToString());
         }
         catch (Exception)
         {

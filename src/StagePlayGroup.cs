@@ -17,7 +17,7 @@ public class StagePlayGroup : MonoBehaviour, Mosframe.IDynamicScrollViewItem
         Vector3 Mypos = Vector3.zero;
         // Splits the width into equal slots; inner spreads leftover width so the last item ends at
         // the right edge.
-        float offset = (float)(rect.rect.width / _maxCount) - 1;
+        float offset = rect.rect.width / _maxCount - 1;
         float inner = 0f;
 
         for (int i = 0; i < _maxCount; i++)
