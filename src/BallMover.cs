@@ -391,25 +391,25 @@ public class BallMover : MonoBehaviour
 		string strLog = angleToString(transform.eulerAngles.z)
 							+ "@" + transform.position.x + "," + transform.position.y;
 		theRay = new Ray2D(transform.position, moveDir);
-		Vector2 orgTmp = new Vector2(theRay.direction.y, -theRay.direction.x) * ballRadius + (Vector2)transform.position;
-		Vector2 orgTmp2 = new Vector2(-theRay.direction.y, theRay.direction.x) * ballRadius + (Vector2)transform.position;
-		RaycastHit2D hitTmp = Physics2D.Raycast(orgTmp, theRay.direction, 15f);
-		RaycastHit2D hitTmp2 = Physics2D.Raycast(orgTmp2, theRay.direction, 15f);
-		string strColA = (" ■A:" + hitTmp.collider.gameObject.name + hitTmp.point + "D" + hitTmp.distance);
-		string strColB = (" ■B:" + hitTmp2.collider.gameObject.name + hitTmp2.point + "D" + hitTmp2.distance);
+		Vector2 orgA = new Vector2(theRay.direction.y, -theRay.direction.x) * ballRadius + (Vector2)transform.position;
+		Vector2 orgB = new Vector2(-theRay.direction.y, theRay.direction.x) * ballRadius + (Vector2)transform.position;
+		RaycastHit2D hitA = Physics2D.Raycast(orgA, theRay.direction, 15f);
+		RaycastHit2D hitB = Physics2D.Raycast(orgB, theRay.direction, 15f);
+		string strColA = (" ■A:" + hitA.collider.gameObject.name + hitA.point + "D" + hitA.distance);
+		string strColB = (" ■B:" + hitB.collider.gameObject.name + hitB.point + "D" + hitB.distance);
 
 		hitOrigin = Physics2D.Raycast(theRay.origin, theRay.direction, 15f);  //원점의 레이저
-		DetectGemByRay(theRay, theRay.origin, hitOrigin.point, Mathf.Min(hitTmp.distance, hitTmp2.distance));
+		DetectGemByRay(theRay, theRay.origin, hitOrigin.point, Mathf.Min(hitA.distance, hitB.distance));
 
 		//---- Above is just logout && colliderGem detect.
 		Vector2 hitPosition = Vector2.zero;
-		Vector2 vMid = hitTmp.point - hitTmp2.point;
-		if (hitTmp.collider == hitTmp2.collider && hitTmp.normal == hitTmp2.normal) {	//1차원 case 1
-			hitPosition = GetBallCollindingCenterPoint(theRay, hitTmp.point, hitTmp2.point, hitTmp2.normal);
+		Vector2 vMid = hitA.point - hitB.point;
+		if (hitA.collider == hitB.collider && hitA.normal == hitB.normal) {	//1차원 case 1
+			hitPosition = GetBallCollindingCenterPoint(theRay, hitA.point, hitB.point, hitB.normal);
 			Vector2 movePathA = hitPosition - theRay.origin;
 			float dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
-			collidingReflectVec = Vector2.Reflect(moveDir, hitTmp.normal);
-			colliderObj = hitTmp.collider.gameObject;
+			collidingReflectVec = Vector2.Reflect(moveDir, hitA.normal);
+			colliderObj = hitA.collider.gameObject;
 			// A center point behind the ball (negative dot), outside the field, or inside a
 			// triangle area is only logged; it is still used.
 			if (dotResA < 0 || (!IsPointWallInside(hitPosition) || stageMgrScript.checkPosInBlockTriArea(hitPosition.x, hitPosition.y) != 0)) {
@@ -417,21 +417,21 @@ public class BallMover : MonoBehaviour
 				logOut = true;
 			}
 		}
-		else if ((hitTmp.normal == hitTmp2.normal)
-					&& (Mathf.Abs(Vector2.Dot(vMid, hitTmp.normal)) < floatTolerance)
-					&& (((hitTmp.normal.x < floatTolerance)
-						&& (check2hitObjInline(hitTmp, hitTmp2, 1) == 1))
-						|| ((hitTmp.normal.y < floatTolerance)
-						&& (check2hitObjInline(hitTmp, hitTmp2, 2) == 2))
-						|| (check2hitObjInline(hitTmp, hitTmp2, 3) == 3)) ) { //1차원 case 3
+		else if ((hitA.normal == hitB.normal)
+					&& (Mathf.Abs(Vector2.Dot(vMid, hitA.normal)) < floatTolerance)
+					&& (((hitA.normal.x < floatTolerance)
+						&& (check2hitObjInline(hitA, hitB, 1) == 1))
+						|| ((hitA.normal.y < floatTolerance)
+						&& (check2hitObjInline(hitA, hitB, 2) == 2))
+						|| (check2hitObjInline(hitA, hitB, 3) == 3)) ) { //1차원 case 3
 			// Reached when two colliders share a normal and a face line: adjacent blocks in a row
 			// or column, or same-kind triangles on one diagonal. They act as one face, and the
 			// nearer one takes the hit.
-			hitPosition = GetBallCollindingCenterPoint(theRay, hitTmp.point, hitTmp2.point, hitTmp2.normal);
+			hitPosition = GetBallCollindingCenterPoint(theRay, hitA.point, hitB.point, hitB.normal);
 			Vector2 movePathA = hitPosition - theRay.origin;
 			float dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
-			collidingReflectVec = Vector2.Reflect(moveDir, hitTmp.normal);
-			colliderObj = (hitTmp.distance < hitTmp2.distance) ? hitTmp.collider.gameObject : hitTmp2.collider.gameObject;
+			collidingReflectVec = Vector2.Reflect(moveDir, hitA.normal);
+			colliderObj = (hitA.distance < hitB.distance) ? hitA.collider.gameObject : hitB.collider.gameObject;
 			if (dotResA < 0 || (!IsPointWallInside(hitPosition) || stageMgrScript.checkPosInBlockTriArea(hitPosition.x, hitPosition.y) != 0)) {
 				Debug.Log("★ptnColl invalid in two obj inline");
 				logOut = true;
@@ -444,8 +444,8 @@ public class BallMover : MonoBehaviour
 			Vector2 vHitA = Vector2.zero;
 			// The center ray is used when it hits nearest, or when its hit lies on the face of the
 			// nearer side hit.
-			if ((hitOrigin.distance < hitTmp.distance && hitOrigin.distance < hitTmp2.distance)
-				|| (checkHitOrgInBigLine(hitOrigin, hitTmp, hitTmp2) == 1) ) {
+			if ((hitOrigin.distance < hitA.distance && hitOrigin.distance < hitB.distance)
+				|| (checkHitOrgInBigLine(hitOrigin, hitA, hitB) == 1) ) {
 				int crack = stageMgrScript.checkHitCrack(hitOrigin, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
 				if (crack == 0) {
 					hitPosition = GetBallCollindingCenterPointOnVertex(theRay.origin, hitOrigin.point, hitOrigin.normal);
@@ -471,33 +471,33 @@ public class BallMover : MonoBehaviour
 			// Fallback: the nearer side hit is tried first, then the farther one.
 			if (!gotCase) {
 				bool got2Obj = false;
-				float distDiff = Mathf.Abs(hitTmp.distance - hitTmp2.distance);
+				float distDiff = Mathf.Abs(hitA.distance - hitB.distance);
 				// Side distances within 0.3 * 0.2 = 0.06 mean both colliders are reached almost
 				// together, so the other one is kept in colliderObjAnother.
 				if (distDiff < (ballRadius * 0.3f)) {
 					got2Obj = true;
 				}
 				
-				if (hitTmp.distance > hitTmp2.distance) {
-					int crack = stageMgrScript.checkHitCrack(hitTmp2, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
+				if (hitA.distance > hitB.distance) {
+					int crack = stageMgrScript.checkHitCrack(hitB, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
 					if (crack == 0) {
-						hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgTmp, hitTmp, hitTmp2);
+						hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgA, hitA, hitB);
 						Vector2 movePathA = hitPosition - theRay.origin;
 						float dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
 						if (dotResA < 0f || (!IsPointWallInside(hitPosition) || stageMgrScript.checkPosInBlockTriArea(hitPosition.x, hitPosition.y) != 0) ) {
-							hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgTmp2, hitTmp2, hitTmp);
+							hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgB, hitB, hitA);
 							movePathA = hitPosition - theRay.origin;
 							dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
-							collidingReflectVec = Vector2.Reflect(moveDir, hitTmp.normal);
-							colliderObj = hitTmp.collider.gameObject;
+							collidingReflectVec = Vector2.Reflect(moveDir, hitA.normal);
+							colliderObj = hitA.collider.gameObject;
 							if (dotResA < 0f || (!IsPointWallInside(hitPosition) || stageMgrScript.checkPosInBlockTriArea(hitPosition.x, hitPosition.y) != 0) ) {
 								Debug.Log("★Opps AGAIN B !! Pnt:" + hitPosition.x + "," + hitPosition.y + ", dot_res " + dotResA);
 								logOut = true;
 							}
 						}
 						else {
-							collidingReflectVec = Vector2.Reflect(moveDir, hitTmp2.normal);
-							colliderObj = hitTmp2.collider.gameObject;
+							collidingReflectVec = Vector2.Reflect(moveDir, hitB.normal);
+							colliderObj = hitB.collider.gameObject;
 						}
 					}
 					else {
@@ -509,29 +509,29 @@ public class BallMover : MonoBehaviour
 							logOut = true;
 						}
 						collidingReflectVec = Vector2.Reflect(moveDir, vHitA);
-						colliderObj = hitTmp2.collider.gameObject;
+						colliderObj = hitB.collider.gameObject;
 					}
 				}
 				else {
-					int crack = stageMgrScript.checkHitCrack(hitTmp, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
+					int crack = stageMgrScript.checkHitCrack(hitA, theRay.origin, hitOrigin.point, ref ptCrossA, ref vHitA);
 					if (crack == 0) {
-						hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgTmp2, hitTmp2, hitTmp);
+						hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgB, hitB, hitA);
 						Vector2 movePathA = hitPosition - theRay.origin;
 						float dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
 						if (dotResA < 0f || (!IsPointWallInside(hitPosition) || stageMgrScript.checkPosInBlockTriArea(hitPosition.x, hitPosition.y) != 0) ) {
-							hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgTmp, hitTmp, hitTmp2);
+							hitPosition = GetBallCollindingCenterPointIn2Obj(theRay, orgA, hitA, hitB);
 							movePathA = hitPosition - theRay.origin;
 							dotResA = Vector2.Dot(theRay.direction, movePathA.normalized);
-							collidingReflectVec = Vector2.Reflect(moveDir, hitTmp2.normal);
-							colliderObj = hitTmp2.collider.gameObject;
+							collidingReflectVec = Vector2.Reflect(moveDir, hitB.normal);
+							colliderObj = hitB.collider.gameObject;
 							if (dotResA < 0f || (!IsPointWallInside(hitPosition) || stageMgrScript.checkPosInBlockTriArea(hitPosition.x, hitPosition.y) != 0) ) {
 								Debug.Log("★Opps AGAIN A !! Pnt:" + hitPosition.x + "," + hitPosition.y + ", dot_res " + dotResA);
 								logOut = true;
 							}
 						}
 						else {
-							collidingReflectVec = Vector2.Reflect(moveDir, hitTmp.normal);
-							colliderObj = hitTmp.collider.gameObject;
+							collidingReflectVec = Vector2.Reflect(moveDir, hitA.normal);
+							colliderObj = hitA.collider.gameObject;
 						}
 					}
 					else {
@@ -543,14 +543,14 @@ public class BallMover : MonoBehaviour
 							logOut = true;
 						}
 						collidingReflectVec = Vector2.Reflect(moveDir, vHitA);
-						colliderObj = hitTmp.collider.gameObject;
+						colliderObj = hitA.collider.gameObject;
 					}
 				}
 				if (got2Obj) {
-					if (colliderObj == hitTmp.collider.gameObject)
-						colliderObjAnother = hitTmp2.collider.gameObject;
+					if (colliderObj == hitA.collider.gameObject)
+						colliderObjAnother = hitB.collider.gameObject;
 					else
-						colliderObjAnother = hitTmp.collider.gameObject;
+						colliderObjAnother = hitA.collider.gameObject;
 				}
 			}	
 		}
