@@ -48,7 +48,7 @@ public class BottomAHandler : MonoBehaviour {
 		Vector3 mousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		float y = mousePosition.y;
 
-		// The shot fires only if the finger is released inside the bottom panel.
+		// Releasing above y -3.2 cancels the shot and only clears the preview.
 		if (y > -3.2f) {
 			bShooterScript.RemoveTrackBalls();
 			return;

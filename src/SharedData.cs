@@ -71,8 +71,7 @@ public class SharedData : MonoBehaviour
             // A missing score file is created empty, so later saves and reads find it.
             if (!File.Exists(strPathScore))
             {
-                StreamWriter sr = File.CreateText(strPathScore);
-                sr.Close();
+                File.CreateText(strPathScore).Close();
             }
             else
             {
